@@ -191,6 +191,8 @@ public class DataManagement : MonoBehaviour {
 			DontDestroyOnLoad (gameObject);
 
 			dataManagement = this;
+			// Music and sound mute are applied to each scene as it loads.
+			SceneManager.sceneLoaded += (scene, mode) => LoadAudio ();
 
 			// Level info
 			totalAttempts = new int[totalLevel];

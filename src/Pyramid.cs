@@ -5,6 +5,7 @@ public class Pyramid : MonoBehaviour {
 	
 	void Start () 
 	{
+		Generate();
 	}
 	
 	void Generate ()

@@ -259,6 +259,10 @@ public class ViewModel : MonoBehaviour
             // These are static events. OnDestroy must remove the same handlers under the same
             // conditions, or a destroyed canvas would still be called.
             Purchaser.OnRemoveAds += OnRemoveAds;
+            if (gameObject == levelCanvas)
+            {
+                AdsManagement.DoTrialLevel += DoTrialLevel;
+            }
             if (gameObject.name == "Pause Canvas")
             {
                 // Watch rewarded video add in pause menu
@@ -289,6 +293,10 @@ public class ViewModel : MonoBehaviour
         if (gameObject.name == "Pause Canvas" || gameObject == levelCanvas)
         {
             Purchaser.OnRemoveAds -= OnRemoveAds;
+            if (gameObject == levelCanvas)
+            {
+                AdsManagement.DoTrialLevel -= DoTrialLevel;
+            }
             if (gameObject.name == "Pause Canvas")
             {
                 AdsManagement.DoPlayerRevive -= DoPlayerRevive;
@@ -459,11 +467,36 @@ public class ViewModel : MonoBehaviour
         PlayerMove.startWaitTimer = 1f;
     }
 
+    // After trial level video ads: opens the current cover's level as ClickCover_Callback does,
+    // in trial play
+    private void DoTrialLevel(CallBackResult result)
+    {
+        if (result == CallBackResult.successful)
+        {
+            int index = easyflow.currentIndex;
+            DataManagement.dataManagement.SaveData();
+            DataManagement.dataManagement.currentLevel = index + 1;
+            DataManagement.dataManagement.currentAttempt = 0;
+            DataManagement.dataManagement.currentJump = 0;
+            DataManagement.dataManagement.currentProgress = 0;
+            DataManagement.dataManagement.trialPlay = true;
+            DataManagement.dataManagement.newLevelUnlock = false;
+
+            FadeTransition transition = new FadeTransition
+            {
+                nextScene = index + 1,
+                duration = 0.3f,
+                fadeToColor = Color.black
+            };
+            TransitionKit.instance.transitionWithDelegate(transition);
+        }
+    }
+
     // After removing ads
     private void OnRemoveAds(CallBackResult result)
     {
         // Each subscribed canvas hides only the purchase buttons it owns.
-        if (result == CallBackResult.Comlete)
+        if (result == CallBackResult.successful)
         {
             if (DataManagement.dataManagement.removeAds)
             {
@@ -489,13 +522,13 @@ public class ViewModel : MonoBehaviour
     // After main game revive video ads
     private void DoPlayerRevive(CallBackResult result)
     {
-        if (result == CallBackResult.Comlete)
+        if (result == CallBackResult.successful)
         {
             RevivePlayer();
         }
         else
         {
-            // Any result other than Comlete goes straight to game over, with no extra delay.
+            // Any result other than successful goes straight to game over, with no extra delay.
             StartCoroutine(ShowGameOverAfterTime(0f));
         }
     }
