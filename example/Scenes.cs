@@ -105,10 +105,10 @@ public static class Scenes
         GameObject level = Ui("Level Canvas", null, true, typeof(ViewModel), typeof(NativeShare));
         GameObject settings = Ui("Settings Canvas", null, true, typeof(ViewModel));
         GameObject stats = Ui("Stats Canvas", null, true, typeof(ViewModel));
-        GameObject rate = Ui("Rate Canvas", null, false);
+        GameObject rate = Ui("Rate Canvas", null, false, typeof(ViewModel));
         GameObject complete = Ui("Complete Canvas", null, true, typeof(ViewModel), typeof(NativeShare));
         ViewModel lv = level.GetComponent<ViewModel>(), sv = settings.GetComponent<ViewModel>();
-        ViewModel stv = stats.GetComponent<ViewModel>(), cv = complete.GetComponent<ViewModel>();
+        ViewModel stv = stats.GetComponent<ViewModel>(), cv = complete.GetComponent<ViewModel>(), rv = rate.GetComponent<ViewModel>();
 
         // Level list
         GameObject snap = Ui("Horizontal Scroll Snap", level, true, typeof(HorizontalScrollSnap));
@@ -199,8 +199,8 @@ public static class Scenes
         // Rate
         GameObject rateMenu = Ui("MenuFrame", Ui("BackgroundRate", rate), true, typeof(Animator));
         Label("Text", rateMenu, "Rate this game?");
-        Btn("YesButton", rateMenu, lv.Button_Rate_Yes_Clicked, "Yes");
-        Btn("NoButton", rateMenu, lv.Button_Rate_No_Clicked, "No");
+        Btn("YesButton", rateMenu, rv.Button_Rate_Yes_Clicked, "Yes");
+        Btn("NoButton", rateMenu, rv.Button_Rate_No_Clicked, "No");
 
         // Level complete
         GameObject foreground = Ui("Foreground", complete);
@@ -209,7 +209,7 @@ public static class Scenes
         Btn("NextButton", complete, cv.Button_NextLevel_Clicked, "Next");
         Btn("ShareButton", complete, cv.Button_Share_Clicked, "Share");
 
-        foreach (ViewModel vm in new[] { lv, sv, stv, cv })
+        foreach (ViewModel vm in new[] { lv, sv, stv, cv, rv })
         {
             vm.levelCanvas = level;
             vm.settingsCanvas = settings;

@@ -137,6 +137,9 @@ public class PlayerControls : MonoBehaviour
         particleRun[0].Stop();
         particleRun[1].Stop();
         particleRun[2].Stop();
+        // The run starts in Track1 mode, so its particles play when the countdown ends before the
+        // first landing.
+        currentParticleRun = particleRun[0];
 
         auStaticSwitch1 = auSwitch1;
         auStaticSwitch2 = auSwitch2;

@@ -225,15 +225,18 @@ public class ViewModel : MonoBehaviour
             GameObject RemoveAdsButton = settingsBackground.transform.Find("RemoveAdsButton").gameObject;
             GameObject RestorePurchaseButton = settingsBackground.transform.Find("RestorePurchaseButton").gameObject;
 
-            // Remove ToggleiCloud and RestorePurchaseButton
-            ToggleiCloud.gameObject.SetActive(false);
-            RestorePurchaseButton.gameObject.SetActive(false);
+            if (Application.platform == RuntimePlatform.Android)
+            {
+                // Remove ToggleiCloud and RestorePurchaseButton
+                ToggleiCloud.gameObject.SetActive(false);
+                RestorePurchaseButton.gameObject.SetActive(false);
 
-            // Adjust element position
-            RemoveAdsButton.transform.localPosition = ResetButton.transform.localPosition;
-            ResetButton.transform.localPosition = LanguageButton.transform.localPosition;
-            LanguageButton.transform.localPosition = ToggleReplay.transform.localPosition;
-            ToggleReplay.transform.localPosition = ToggleiCloud.transform.localPosition;
+                // Adjust element position
+                RemoveAdsButton.transform.localPosition = ResetButton.transform.localPosition;
+                ResetButton.transform.localPosition = LanguageButton.transform.localPosition;
+                LanguageButton.transform.localPosition = ToggleReplay.transform.localPosition;
+                ToggleReplay.transform.localPosition = ToggleiCloud.transform.localPosition;
+            }
 
             // Awake switched these panels on. Here they are switched off after 0.016 s of real
             // time, about one frame at 60 fps, so they are active for their first frame.
@@ -807,7 +810,8 @@ public class ViewModel : MonoBehaviour
                 duration = 0.3f,
                 fadeToColor = Color.black
             };
-            TransitionKit.instance.useUnscaledDeltaTime = false;
+            // The pause panel's restart comes with time frozen, so the fade runs on unscaled time.
+            TransitionKit.instance.useUnscaledDeltaTime = true;
             TransitionKit.instance.transitionWithDelegate(transition);
         }
     }

@@ -18,12 +18,7 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Console.SetOut(output);
-        Host.Reset();
-        Application.persistentDataPath = Path.Combine(dataPath, "data");
-        Application.temporaryCachePath = Path.Combine(dataPath, "cache");
-        Scenes.Register();
-        Host.LoadScene(0);
-        Host.Wait(1f);
+        Relaunch();
     }
 
     public void Dispose()
@@ -35,15 +30,17 @@ public abstract class GameTest : IDisposable
 
     protected string Output => output.ToString();
 
-    /// <summary>Restarts the game on the same data folder, as a new launch would.</summary>
-    protected void Relaunch()
+    /// <summary>Restarts the game on the same data folder, as a new launch would, with the device
+    /// settings (platform, system language) a test gives applied after the engine reset.</summary>
+    protected void Relaunch(Action device = null, float wait = 1f)
     {
         Host.Reset();
+        device?.Invoke();
         Application.persistentDataPath = Path.Combine(dataPath, "data");
         Application.temporaryCachePath = Path.Combine(dataPath, "cache");
         Scenes.Register();
         Host.LoadScene(0);
-        Host.Wait(1f);
+        Host.Wait(wait);
     }
 
     protected static GameObject Find(string path) => GameObject.Find(path) ?? throw new Exception("no active object " + path);
