@@ -166,8 +166,6 @@ public class MenuTests : GameTest
         Assert.False(Find("Settings Canvas").transform.Find("Background/ToggleMusic").GetComponent<Toggle>().isOn);
     }
 
-    /// <summary>Blocked by a src fault: ViewModel.Start hides the cloud toggle and the restore
-    /// button on every platform, not on Android only.</summary>
     [Fact]
     public void AppleSettingsShowCloudToggleAndRestore()
     {
@@ -569,6 +567,21 @@ public class MenuTests : GameTest
         vm.showMediationTest();
         Assert.Contains("Cross promotion shown", Output);
         Assert.Contains("Heyzap mediation test suite shown", Output);
+    }
+
+    [Fact]
+    public void AdThatNeverReportsBackAfterFocusReturnsFails()
+    {
+        List<CallBackResult> results = new List<CallBackResult>();
+        AdsManagement.DoAdsVideoComplete += r => results.Add(r);
+        AdsManagement.adsManagement.showingAds = true; // an ad on screen whose service never reports
+        Host.Focus(false);
+        Host.Focus(true);
+        Host.Wait(0.9f);
+        Assert.Empty(results);
+        Host.Wait(0.3f);
+        Assert.Equal(new[] { CallBackResult.fail }, results);
+        Assert.False(AdsManagement.adsManagement.showingAds);
     }
 
     // ---- 31. Store setup ----
