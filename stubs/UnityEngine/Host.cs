@@ -264,23 +264,22 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
-                bool live = go.inWorld && go.activeInHierarchy;
-                foreach (Component c in go.components.ToArray()) DestroyComponent(c, live);
+                foreach (Component c in go.components.ToArray()) DestroyComponent(c);
                 go.destroyed = true;
                 world.Remove(go);
                 if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
             }
             else if (obj is Component c)
             {
-                DestroyComponent(c, c.gameObject.inWorld && c.gameObject.activeInHierarchy);
+                DestroyComponent(c);
                 c.gameObject.components.Remove(c);
             }
             else obj.destroyed = true;
         }
 
-        static void DestroyComponent(Component c, bool live)
+        static void DestroyComponent(Component c)
         {
-            if (live) Deactivate(c);
+            Deactivate(c);
             if (c.awoken) Send(c, "OnDestroy");
             foreach (Coroutine r in coroutines.Where(r => r.owner == c)) r.done = true;
             c.destroyed = true;
