@@ -257,6 +257,9 @@ public class DataManagement : MonoBehaviour {
 
 	public void LoadAudio() {
 		auMusic.mute = musicMute;
+		if (auMusicComplete != null) {
+			auMusicComplete.mute = musicMute;
+		}
 		if (auMusic.isPlaying == false) {
 			auMusic.PlayDelayed (1.0f);
 		}

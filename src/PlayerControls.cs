@@ -122,6 +122,7 @@ public class PlayerControls : MonoBehaviour
         direction = 1;
         // Negative because gravity starts downward with direction 1.
         runningForce = -startRunForce;
+        Physics.gravity = new Vector3(0, -9.81f, 0);
         playerStaticTime = 0;
 
         //particle running original

@@ -18,6 +18,8 @@ public class PlayerMove : MonoBehaviour
     private GameObject[] edges;
     private GameObject ground;
     private Vector3 groundOffset;
+    private float startX;
+    private GameObject theEnd;
 
     void Start()
     {
@@ -30,6 +32,8 @@ public class PlayerMove : MonoBehaviour
         {
             groundOffset = ground.transform.position - transform.position;
         }
+        startX = transform.position.x;
+        theEnd = GameObject.FindGameObjectWithTag("THEEND");
     }
 
     void Update()
@@ -56,6 +60,12 @@ public class PlayerMove : MonoBehaviour
             // returns within half a second.
             moveSpeed = Mathf.MoveTowards(moveSpeed, playerMoveSpeed, playerMoveSpeed * Time.fixedDeltaTime * 2);
             rb.velocity = new Vector3(moveSpeed, rb.velocity.y, rb.velocity.z);
+        }
+
+        if (theEnd)
+        {
+            // Share of the way from the start to the finish, shown on the pause and game over panels.
+            DataManagement.dataManagement.currentProgress = Mathf.Clamp01((transform.position.x - startX) / (theEnd.transform.position.x - startX));
         }
 
         if (ground)

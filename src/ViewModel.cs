@@ -225,18 +225,15 @@ public class ViewModel : MonoBehaviour
             GameObject RemoveAdsButton = settingsBackground.transform.Find("RemoveAdsButton").gameObject;
             GameObject RestorePurchaseButton = settingsBackground.transform.Find("RestorePurchaseButton").gameObject;
 
-            if (Application.platform == RuntimePlatform.Android)
-            {
-                // Remove ToggleiCloud and RestorePurchaseButton
-                ToggleiCloud.gameObject.SetActive(false);
-                RestorePurchaseButton.gameObject.SetActive(false);
+            // Remove ToggleiCloud and RestorePurchaseButton
+            ToggleiCloud.gameObject.SetActive(false);
+            RestorePurchaseButton.gameObject.SetActive(false);
 
-                // Adjust element position
-                RemoveAdsButton.transform.localPosition = ResetButton.transform.localPosition;
-                ResetButton.transform.localPosition = LanguageButton.transform.localPosition;
-                LanguageButton.transform.localPosition = ToggleReplay.transform.localPosition;
-                ToggleReplay.transform.localPosition = ToggleiCloud.transform.localPosition;
-            }
+            // Adjust element position
+            RemoveAdsButton.transform.localPosition = ResetButton.transform.localPosition;
+            ResetButton.transform.localPosition = LanguageButton.transform.localPosition;
+            LanguageButton.transform.localPosition = ToggleReplay.transform.localPosition;
+            ToggleReplay.transform.localPosition = ToggleiCloud.transform.localPosition;
 
             // Awake switched these panels on. Here they are switched off after 0.016 s of real
             // time, about one frame at 60 fps, so they are active for their first frame.

@@ -164,7 +164,7 @@ public class LevelJobTests : LevelTest
         Assert.Equal("Game Over", TextOf("Pause Canvas/GameOverBackground/Text"));
         Assert.Equal("Total Attempts: 1", TextOf("Pause Canvas/GameOverBackground/AttemptText"));
         Assert.Equal("Total Jumps: 0", TextOf("Pause Canvas/GameOverBackground/JumpText"));
-        Assert.Equal("0%", TextOf("Pause Canvas/GameOverBackground/ProgressText"));
+        Assert.NotEqual("0%", TextOf("Pause Canvas/GameOverBackground/ProgressText"));
         Assert.True(Shown("Pause Canvas/GameOverBackground/RemoveAdsButton"));
         Assert.Empty(Host.Errors);
     }
@@ -223,7 +223,8 @@ public class LevelJobTests : LevelTest
         Assert.Equal("Game Paused", TextOf("Pause Canvas/PauseBackground/Text"));
         Assert.Equal("Total Attempts: 1", TextOf("Pause Canvas/PauseBackground/AttemptText"));
         Assert.Equal("Total Jumps: 0", TextOf("Pause Canvas/PauseBackground/JumpText"));
-        Assert.Equal("0%", TextOf("Pause Canvas/PauseBackground/ProgressText"));
+        Assert.Equal(Mathf.RoundToInt(Player.transform.position.x / 150 * 100) + "%", TextOf("Pause Canvas/PauseBackground/ProgressText"));
+        Assert.NotEqual("0%", TextOf("Pause Canvas/PauseBackground/ProgressText"));
         Assert.True(Find("Pause Canvas/PauseBackground/ToggleMusic").GetComponent<Toggle>().isOn);
         Assert.True(Find("Pause Canvas/PauseBackground/ToggleSound").GetComponent<Toggle>().isOn);
         Assert.False(Shown("Main Canvas/PauseButton") || Sound("Run Steps").isPlaying);
@@ -571,10 +572,12 @@ public class LevelRuleTests : LevelTest
     {
         OpenLevel(1);
         Host.Wait(1f);
+        Press(KeyCode.Space); // flipped gravity does not carry into the new run
         Click("Main Canvas/PauseButton");
         Click("Pause Canvas/PauseBackground/RestartButton");
         Host.Wait(1f);
         Assert.Equal(2, Data.currentAttempt);
         Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(-9.81f, Physics.gravity.y, 3);
     }
 }

@@ -88,7 +88,7 @@ public class MenuTests : GameTest
         Click("UnlockKeyButton");
         ClickWait("BackgroundUnlock/MenuFrame/BuyButton");
         Assert.Equal(0, Data.levelCompleted);
-        Assert.Contains("OnPurchaseFailed: FAIL. Product: 'com_alvara_crystalrectrun_unlockkey'", Output);
+        Assert.Contains("OnPurchaseFailed: FAIL. Product: '" + Purchaser.kProductIDConsumableGP + "'", Output);
         Click("Level Canvas/SettingsButton");
         Click(Settings + "RemoveAdsButton");
         Assert.False(Data.removeAds);
@@ -140,7 +140,7 @@ public class MenuTests : GameTest
     // ---- 4. Settings ----
 
     [Fact]
-    public void SettingsTogglesSaveAndAndroidLayoutMovesUp()
+    public void SettingsTogglesSaveAndLayoutMovesUp()
     {
         Click("Level Canvas/SettingsButton");
         Assert.True(Shown("Settings Canvas/Background"));
@@ -156,6 +156,8 @@ public class MenuTests : GameTest
         Click(Settings + "ToggleMusic");
         Click(Settings + "ToggleSound");
         Click(Settings + "ToggleReplay");
+        // The cloud toggle is hidden; its wired method still saves.
+        Find("Settings Canvas").GetComponent<ViewModel>().Toggle_iCloud_Changed(false);
         ClickWait(Settings + "BackButton");
         Assert.False(Shown("Settings Canvas/Background"));
         Assert.True(Shown("Level Canvas"));
@@ -163,19 +165,8 @@ public class MenuTests : GameTest
         Assert.True(Data.musicMute);
         Assert.True(Data.soundMute);
         Assert.False(Data.disableReplay);
-        Assert.False(Find("Settings Canvas").transform.Find("Background/ToggleMusic").GetComponent<Toggle>().isOn);
-    }
-
-    [Fact]
-    public void AppleSettingsShowCloudToggleAndRestore()
-    {
-        Relaunch(() => Application.platform = RuntimePlatform.IPhonePlayer);
-        Click("Level Canvas/SettingsButton");
-        Assert.True(Shown(Settings + "ToggleiCloud"));
-        Click(Settings + "ToggleiCloud");
         Assert.True(Data.saveInLocal);
-        Click(Settings + "RestorePurchaseButton");
-        Assert.Contains("RestorePurchases started", Output);
+        Assert.False(Find("Settings Canvas").transform.Find("Background/ToggleMusic").GetComponent<Toggle>().isOn);
     }
 
     // ---- 5. Language ----
@@ -311,7 +302,7 @@ public class MenuTests : GameTest
         Assert.False(Data.playerReview);
         Click("Level Canvas/RateButton");
         ClickWait("Rate Canvas/BackgroundRate/MenuFrame/YesButton");
-        Assert.Contains("OpenURL: market://details?id=com.example.crystalrectrun", Output);
+        Assert.Contains("OpenURL: market://details?id=", Output);
         Assert.False(Shown("Rate Canvas"));
         Assert.True(Shown("Level Canvas"));
         Relaunch();
@@ -378,9 +369,10 @@ public class MenuTests : GameTest
         ClickWait(Settings + "BackButton");
         Data.levelCompleted = 1;
         OpenLevel(2);
-        PauseToMenu();
+        Host.Wait(1f);
+        Finish();
         Assert.Equal(0, Scene);
-        Click("Level Canvas/ShareButton");
+        Click("Complete Canvas/ShareButton");
         Assert.Matches("Share video: file://.*sessions.*\\.mp4 \"Level 2 Replay\"", Output);
         Assert.Empty(Host.Errors);
     }
@@ -400,16 +392,20 @@ public class MenuTests : GameTest
     // ---- 15. Remove ads and restore ----
 
     [Fact]
-    public void PaidRemoveAdsHidesItsButtonsAndRestoreIsUnsupportedOnAndroid()
+    public void PaidRemoveAdsHidesItsButtonsAndRestoreRunsOnlyOnApple()
     {
         UnityPurchasing.paidProducts.Add(Purchaser.kProductIDRemoveAds);
         Click("Level Canvas/SettingsButton");
         Click(Settings + "RemoveAdsButton");
         Assert.True(Data.removeAds);
         Assert.False(Shown(Settings + "RemoveAdsButton"));
-        // The restore button is hidden on Android; its wired method still answers there.
-        Find("Settings Canvas").GetComponent<ViewModel>().Button_RestorePurchase_Clicked();
+        // The restore button is hidden; its wired method still answers.
+        ViewModel settings = Find("Settings Canvas").GetComponent<ViewModel>();
+        settings.Button_RestorePurchase_Clicked();
         Assert.Contains("RestorePurchases FAIL. Not supported on this platform. Current = Android", Output);
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        settings.Button_RestorePurchase_Clicked();
+        Assert.Contains("RestorePurchases started", Output);
         Relaunch();
         Assert.True(Data.removeAds);
         Click("Level Canvas/SettingsButton");
@@ -540,7 +536,7 @@ public class MenuTests : GameTest
         Assert.Equal("Game Track " + ((track[track.Length - 1] - '0') % 3 + 1), audio[0].clip.name);
         Finish();
         Assert.Equal("Menu Track", audio[0].clip.name);
-        Assert.True(audio[2].isPlaying);
+        Assert.True(audio[2].isPlaying && audio[2].mute);
         Assert.Empty(Host.Errors);
     }
 

@@ -1,6 +1,7 @@
-// Stand-in for the Everyplay SDK (a replay recorder): supported and ready; it keeps the recording
-// state, and stopping a recording writes an empty session video into
-// temporaryCachePath/sessions/, which exists from the first use. Showing and playback print.
+// Stand-in for the Everyplay SDK (a replay recorder): supported and ready; starting a recording
+// writes its empty session video into temporaryCachePath/sessions/ (which exists from the first
+// use) as it records, dropping earlier sessions, since only the last recording is kept. Stop,
+// pause and resume change the state only. Showing and playback print.
 using System.IO;
 using UnityEngine;
 
@@ -23,17 +24,14 @@ public static class Everyplay
 
     public static void StartRecording()
     {
-        Sessions();
+        foreach (string old in Directory.GetFiles(Sessions())) File.Delete(old);
+        File.WriteAllBytes(Path.Combine(Sessions(), "session-" + System.DateTime.Now.Ticks + ".mp4"), new byte[0]);
         recording = true;
         paused = false;
     }
 
     public static void StopRecording()
     {
-        if (recording || paused)
-        {
-            File.WriteAllBytes(Path.Combine(Sessions(), "session-" + System.DateTime.Now.Ticks + ".mp4"), new byte[0]);
-        }
         recording = paused = false;
     }
 

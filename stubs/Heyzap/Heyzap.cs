@@ -1,5 +1,6 @@
 // Stand-in for the Heyzap ads SDK (an ad service): Fetch loads one ad, Show reports "show", then
-// "hide" (a rewarded ad reports "incentivized_result_complete" first) and uses the ad up.
+// "hide" (a rewarded ad reports "incentivized_result_complete" first) and uses the ad up. Each
+// fetch and each show of a loaded ad prints.
 using UnityEngine;
 
 namespace Heyzap
@@ -19,16 +20,26 @@ namespace Heyzap
         }
     }
 
-    /// <summary>One ad slot: loaded or not, and the listener its display states go to.</summary>
+    /// <summary>One ad slot: its kind, loaded or not, and the listener its display states go to.</summary>
     class AdSlot
     {
+        readonly string kind;
         public bool loaded;
         public System.Action<string, string> listener;
+
+        public AdSlot(string kind) { this.kind = kind; }
+
+        public void Fetch()
+        {
+            loaded = true;
+            Debug.Log("Heyzap " + kind + " ad fetched");
+        }
 
         public void Show(params string[] states)
         {
             if (!loaded) return;
             loaded = false;
+            Debug.Log("Heyzap " + kind + " ad shown");
             foreach (string state in states)
             {
                 if (listener != null) listener(state, "default");
@@ -39,8 +50,8 @@ namespace Heyzap
     public static class HZInterstitialAd
     {
         public delegate void AdDisplayListener(string state, string tag);
-        static AdSlot slot = new AdSlot();
-        public static void Fetch() { slot.loaded = true; }
+        static AdSlot slot = new AdSlot("interstitial");
+        public static void Fetch() { slot.Fetch(); }
         public static bool IsAvailable() { return slot.loaded; }
         public static void SetDisplayListener(AdDisplayListener listener) { slot.listener = (s, t) => listener(s, t); }
         public static void Show() { slot.Show("show", "hide"); }
@@ -49,8 +60,8 @@ namespace Heyzap
     public static class HZVideoAd
     {
         public delegate void AdDisplayListener(string state, string tag);
-        static AdSlot slot = new AdSlot();
-        public static void Fetch() { slot.loaded = true; }
+        static AdSlot slot = new AdSlot("video");
+        public static void Fetch() { slot.Fetch(); }
         public static bool IsAvailable() { return slot.loaded; }
         public static void SetDisplayListener(AdDisplayListener listener) { slot.listener = (s, t) => listener(s, t); }
         public static void Show() { slot.Show("show", "hide"); }
@@ -59,8 +70,8 @@ namespace Heyzap
     public static class HZIncentivizedAd
     {
         public delegate void AdDisplayListener(string state, string tag);
-        static AdSlot slot = new AdSlot();
-        public static void Fetch() { slot.loaded = true; }
+        static AdSlot slot = new AdSlot("incentivized");
+        public static void Fetch() { slot.Fetch(); }
         public static bool IsAvailable() { return slot.loaded; }
         public static void SetDisplayListener(AdDisplayListener listener) { slot.listener = (s, t) => listener(s, t); }
         public static void Show() { slot.Show("show", "incentivized_result_complete", "hide"); }

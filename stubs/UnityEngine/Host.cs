@@ -116,13 +116,14 @@ namespace UnityEngine
             AfterCall();
         }
 
-        /// <summary>A contact between two colliders, sent to both; the normal is the one the
-        /// first object sees.</summary>
+        /// <summary>A contact between two colliders, sent to both after every pending Start, as
+        /// physics messages come; the normal is the one the first object sees.</summary>
         public static void Collide(GameObject a, GameObject b, Vector3 normal) => Contact(a, b, normal, "OnCollisionEnter");
         public static void Leave(GameObject a, GameObject b) => Contact(a, b, Vector3.zero, "OnCollisionExit");
 
         public static void Trigger(GameObject a, GameObject b)
         {
+            RunStarts();
             if (!Touching(a, b)) return;
             Broadcast(a, "OnTriggerEnter", b.GetComponent<Collider>());
             Broadcast(b, "OnTriggerEnter", a.GetComponent<Collider>());
@@ -131,6 +132,7 @@ namespace UnityEngine
 
         static void Contact(GameObject a, GameObject b, Vector3 normal, string message)
         {
+            RunStarts();
             if (!Touching(a, b)) return;
             Physics.Contact(a, b, normal, message == "OnCollisionEnter");
             Broadcast(a, message, new Collision(b, normal));

@@ -174,6 +174,8 @@ namespace UnityEngine
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             Host.world.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 
+        public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
+
         public void SendMessage(string methodName, object value = null)
         {
             foreach (Component c in components.ToArray())
