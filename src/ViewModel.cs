@@ -467,28 +467,12 @@ public class ViewModel : MonoBehaviour
         PlayerMove.startWaitTimer = 1f;
     }
 
-    // After trial level video ads: opens the current cover's level as ClickCover_Callback does,
-    // in trial play
+    // After trial level video ads: opens the current cover's level in trial play
     private void DoTrialLevel(CallBackResult result)
     {
         if (result == CallBackResult.successful)
         {
-            int index = easyflow.currentIndex;
-            DataManagement.dataManagement.SaveData();
-            DataManagement.dataManagement.currentLevel = index + 1;
-            DataManagement.dataManagement.currentAttempt = 0;
-            DataManagement.dataManagement.currentJump = 0;
-            DataManagement.dataManagement.currentProgress = 0;
-            DataManagement.dataManagement.trialPlay = true;
-            DataManagement.dataManagement.newLevelUnlock = false;
-
-            FadeTransition transition = new FadeTransition
-            {
-                nextScene = index + 1,
-                duration = 0.3f,
-                fadeToColor = Color.black
-            };
-            TransitionKit.instance.transitionWithDelegate(transition);
+            ClickCover_Callback.OpenLevel(easyflow.currentIndex, true);
         }
     }
 
