@@ -24,18 +24,18 @@ public class BackgroundTrackLoop : MonoBehaviour
         {
             GameObject tempObj = arrayOfBackground[i];
             Vector3 tempPosition = tempObj.transform.position;
-            // Steps by fixedDeltaTime on every rendered frame, so the speed in units per second
-            // follows the frame rate. With a 0.02 step the move is 15 × 0.02 = 0.3 units per
-            // frame.
-            tempPosition.x = tempPosition.x - moveSpeed * Time.fixedDeltaTime;
+            // Steps by the frame's deltaTime, so the speed is moveSpeed units per second at any
+            // frame rate.
+            tempPosition.x = tempPosition.x - moveSpeed * Time.deltaTime;
             tempObj.transform.position = tempPosition;
             //Kiem tra xem background co bi rot khoi camera hay chua,neu rot se update lai toa do
 
             if (tempObj.transform.position.x + backgroundSize < 20)
             {
-                // Index wraps to the last element when i is 0, so the array forms a ring.
+                // Index wraps to the last element when i is 0, so the array forms a ring. That last
+                // element has not moved yet this frame, so its coming step is taken off.
                 GameObject prevBackgroundObj = arrayOfBackground[(i + arrayOfBackground.Length - 1) % arrayOfBackground.Length];
-                Vector3 newPosition = new Vector3(prevBackgroundObj.transform.position.x + backgroundSize, tempObj.transform.position.y, tempObj.transform.position.z);
+                Vector3 newPosition = new Vector3(prevBackgroundObj.transform.position.x + backgroundSize - (i == 0 ? moveSpeed * Time.deltaTime : 0), tempObj.transform.position.y, tempObj.transform.position.z);
 
                 tempObj.transform.position = newPosition;
             }
@@ -45,14 +45,14 @@ public class BackgroundTrackLoop : MonoBehaviour
         {
             GameObject tempObj = arrayOfTrack[i];
             Vector3 tempPosition = tempObj.transform.position;
-            tempPosition.x = tempPosition.x - moveSpeed * Time.fixedDeltaTime;
+            tempPosition.x = tempPosition.x - moveSpeed * Time.deltaTime;
             tempObj.transform.position = tempPosition;
             //Kiem tra xem background co bi rot khoi camera hay chua,neu rot se update lai toa do
 
             if (tempObj.transform.position.x + trackSize < -10)
             {
                 GameObject prevTrackObj = arrayOfTrack[(i + arrayOfTrack.Length - 1) % arrayOfTrack.Length];
-                Vector3 newPosition = new Vector3(prevTrackObj.transform.position.x + trackSize, tempObj.transform.position.y, tempObj.transform.position.z);
+                Vector3 newPosition = new Vector3(prevTrackObj.transform.position.x + trackSize - (i == 0 ? moveSpeed * Time.deltaTime : 0), tempObj.transform.position.y, tempObj.transform.position.z);
 
                 tempObj.transform.position = newPosition;
             }

@@ -396,8 +396,15 @@ public class DataManagement : MonoBehaviour {
 			BinaryFormatter bf = new BinaryFormatter();
 			bf.Binder = new SaveDataBinder();
 			FileStream file = File.Open (Application.persistentDataPath + "/localData.dat", FileMode.Open);
-			localData data = (localData)bf.Deserialize(file);
-			file.Close();
+			localData data;
+			try {
+				data = (localData)bf.Deserialize(file);
+			} catch (SerializationException) {
+				// An unreadable file keeps the defaults; the next save replaces it.
+				return;
+			} finally {
+				file.Close();
+			}
 
 			saveInLocal = data.saveInLocal;
 			musicMute = data.musicMute;
@@ -446,8 +453,15 @@ public class DataManagement : MonoBehaviour {
 			BinaryFormatter bf = new BinaryFormatter();
 			bf.Binder = new SaveDataBinder();
 			FileStream file = File.Open (Application.persistentDataPath + "/gameInfo.dat", FileMode.Open);
-			gameData data = (gameData)bf.Deserialize(file);
-			file.Close();
+			gameData data;
+			try {
+				data = (gameData)bf.Deserialize(file);
+			} catch (SerializationException) {
+				// An unreadable file keeps the defaults; the next save replaces it.
+				return;
+			} finally {
+				file.Close();
+			}
 
 			highScore = data.highScore;
 			coinsCollected = data.coinsCollected;
@@ -521,7 +535,7 @@ public class DataManagement : MonoBehaviour {
 		}
 		// A failed sign-in before the first completion leaves socialLogout unchanged, so it does
 		// not count as a deliberate logout.
-		if (firstTimePlay == false || success == true) {
+		if (firstTimePlay == true || success == true) {
 			socialLogout = !success;
 			SaveLocal();
 		}

@@ -53,6 +53,7 @@ public class TextLanguages : MonoBehaviour {
 		{
 			textMesh.text = DataManagement.dataManagement.languageManager.GetString(languageKey);
 			textMesh.font = ChangeFont();
+			GetComponent<MeshRenderer>().material = textMesh.font.material;
 		}
 	}
 

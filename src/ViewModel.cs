@@ -716,6 +716,11 @@ public class ViewModel : MonoBehaviour
         GameObject[] gameObject = { pauseBackground, resumeProgress };
         StartCoroutine(CloseMenuAfterTime(gameObject, null));
 
+        // A second press stops the first countdown, so the pause can still stop the one kept.
+        if (resumeRoutine != null)
+        {
+            StopCoroutine(resumeRoutine);
+        }
         resumeRoutine = StartCoroutine("ResumeAfterTime", 2f);
     }
 
@@ -1060,10 +1065,13 @@ public class ViewModel : MonoBehaviour
         GameObject[] gameObject = { completeCanvas, levelCanvas };
         Cover cover = easyflow.coverList[easyflow.currentIndex];
         StartCoroutine(CloseMenuAfterTime(gameObject, cover.gameObject));
-        // fireworks is assigned only in the complete branch of Start, the path that shows this
-        // screen.
-        fireworks.GetComponent<ParticleSystem>().Stop();
-        fireworks.SetActive(false);
+        // fireworks is looked up only in the complete branch of Start, the path that shows this
+        // screen, and a scene may have none.
+        if (fireworks)
+        {
+            fireworks.GetComponent<ParticleSystem>().Stop();
+            fireworks.SetActive(false);
+        }
         if (snowflake)
         {
             snowflake.SetActive(true);
@@ -1166,6 +1174,11 @@ public class ViewModel : MonoBehaviour
     {
         string dataPath = new DirectoryInfo(Application.temporaryCachePath).FullName;
         string tempPath = dataPath + "/sessions";
+        // The folder appears with the first recording.
+        if (!Directory.Exists(tempPath))
+        {
+            return string.Empty;
+        }
         FileInfo[] info = new DirectoryInfo(tempPath).GetFiles("*.mp4", SearchOption.AllDirectories);
         string path = string.Empty;
         foreach (FileInfo f in info)

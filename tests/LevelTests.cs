@@ -367,6 +367,7 @@ public class LevelJobTests : LevelTest
         var kept = (System.Collections.IList)typeof(CubeLowPoly).GetField("LinesArray", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(low);
         Assert.Equal(2, kept.Count);
 
+        float x = Pos("Scenery/Background Tile 3").x;
         Host.Wait(0.1f); // glow: 1/8 texture, two blur passes then the combine, nothing held
         Assert.Equal(new[] { 2, 3, 0 }, Host.Blits.Select(x => x.pass));
         Assert.All(Host.Blits, x => Assert.Equal("Custom/FastBloom", x.material.shader.name));
@@ -377,8 +378,9 @@ public class LevelJobTests : LevelTest
         Assert.Equal(0, Host.HeldTextures);
 
         Quaternion spin = Find("Rotator").transform.rotation;
-        Host.Wait(6.2f);
+        Host.Wait(7.5f);
         Assert.NotEqual(spin, Find("Rotator").transform.rotation);
+        Assert.Equal(x - 15 * 7.6f, Pos("Scenery/Background Tile 3").x, 2); // 15 units/s at 60 fps
         Assert.Equal(66f, Pos("Scenery/Track Tile 1").x - Pos("Scenery/Track Tile 3").x, 0);
         Assert.Equal(128f, Pos("Scenery/Background Tile 1").x - Pos("Scenery/Background Tile 3").x, 0);
         Assert.True(Pos("Scenery/Track Tile 2").x < Pos("Scenery/Track Tile 3").x);

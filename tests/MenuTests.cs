@@ -184,8 +184,14 @@ public class MenuTests : GameTest
         Text play = level.transform.Find("PlayButton/Text").GetComponent<Text>();
         Assert.Equal("Jugar", play.text);
         Assert.Equal("Arial", play.font.name);
+        TextMesh mesh = new GameObject("3D Text", typeof(TextMesh), typeof(MeshRenderer)).GetComponent<TextMesh>();
+        mesh.text = "Play";
+        mesh.font = play.font;
+        mesh.gameObject.AddComponent<TextLanguages>();
+        Host.Wait(0.1f);
         Click("BackgroundLang/Japanese");
         Assert.Equal("プレイ", play.text);
+        Assert.Same(mesh.font.material, mesh.GetComponent<MeshRenderer>().material);
         Assert.Equal("DroidSansFallback", play.font.name);
         ClickWait("BackgroundLang/BackButton");
         Assert.False(Shown("BackgroundLang"));
@@ -331,6 +337,9 @@ public class MenuTests : GameTest
         Assert.Equal("ggsButton", button.sprite.name);
         Relaunch();
         Assert.False(Data.socialLogout);
+        Relaunch(() => PlayGamesPlatform.signInRefused = true); // before any completion: no logout
+        Relaunch();
+        Assert.Equal("ggsButton", Find("GoogleGameButton").GetComponent<Image>().sprite.name);
     }
 
     // ---- 12. Links ----
@@ -367,6 +376,8 @@ public class MenuTests : GameTest
         Click("Level Canvas/SettingsButton");
         Click(Settings + "ToggleReplay");
         ClickWait(Settings + "BackButton");
+        Click("Level Canvas/ShareButton"); // nothing recorded yet: an empty video path
+        Assert.Contains("Share video:  \"Level 0 Replay\"", Output);
         Data.levelCompleted = 1;
         OpenLevel(2);
         Host.Wait(1f);
@@ -494,14 +505,20 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void SaveDataBinderRefusesForeignTypes()
+    public void SavesTheBinderRefusesKeepTheDefaultsUntilTheNextSave()
     {
         Write(GameInfo, new Dictionary<string, int> { ["levelCompleted"] = 64 });
-        Assert.Throws<SerializationException>(() => Data.LoadData());
         Write(Application.persistentDataPath + "/localData.dat", new List<string> { "removeAds" });
-        Assert.Throws<SerializationException>(() => Data.LoadLocal());
+        Relaunch();
+        Assert.Empty(Host.Errors);
         Assert.Equal(0, Data.levelCompleted);
         Assert.False(Data.removeAds);
+        Data.levelCompleted = 3;
+        Data.removeAds = true;
+        Host.Focus(false);
+        Relaunch();
+        Assert.Equal(3, Data.levelCompleted);
+        Assert.True(Data.removeAds);
     }
 
     static void Write(string path, object content)

@@ -1,6 +1,6 @@
 // Stand-in for the Everyplay SDK (a replay recorder): supported and ready; starting a recording
-// writes its empty session video into temporaryCachePath/sessions/ (which exists from the first
-// use) as it records, dropping earlier sessions, since only the last recording is kept. Stop,
+// writes its empty session video into temporaryCachePath/sessions/ (made by the first recording)
+// as it records, dropping earlier sessions, since only the last recording is kept. Stop,
 // pause and resume change the state only. Showing and playback print.
 using System.IO;
 using UnityEngine;
@@ -16,9 +16,9 @@ public static class Everyplay
         return path;
     }
 
-    public static bool IsSupported() { Sessions(); return true; }
-    public static bool IsRecordingSupported() { Sessions(); return true; }
-    public static bool IsReadyForRecording() { Sessions(); return true; }
+    public static bool IsSupported() { return true; }
+    public static bool IsRecordingSupported() { return true; }
+    public static bool IsReadyForRecording() { return true; }
     public static bool IsRecording() { return recording; }
     public static bool IsPaused() { return paused; }
 

@@ -167,7 +167,7 @@ namespace UnityEngine
             if (File.Exists(file + ".xml")) return new TextAsset { name = name, text = File.ReadAllText(file + ".xml") };
             if (File.Exists(file + ".txt")) return new TextAsset { name = name, text = File.ReadAllText(file + ".txt") };
             if (File.Exists(file + ".png")) return new Sprite { name = name };
-            if (File.Exists(file + ".ttf")) return new Font { name = name };
+            if (File.Exists(file + ".ttf")) return new Font { name = name, material = new Material(Shader.Find("GUI/Text Shader")) };
             return null;
         }
 
