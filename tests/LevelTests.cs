@@ -6,7 +6,7 @@ using Xunit;
 using GooglePlayGames;
 using static UnityEngine.SceneManagement.SceneManager;
 
-/// <summary>Jobs 17-27: the level scene (1..64) run through the host.</summary>
+/// <summary>The level scene (1..64) run through the host.</summary>
 public abstract class LevelTest : GameTest
 {
     protected static GameObject Player => PlayerCollision.player;
@@ -42,9 +42,9 @@ public abstract class LevelTest : GameTest
     }
 }
 
-public class LevelJobTests : LevelTest
+public class LevelPlayTests : LevelTest
 {
-    [Fact] // job 17
+    [Fact]
     public void CountdownThenRunWithEdgesGroundAndCameraFollowing()
     {
         Screen.width = 1000; // 4:3, narrower than 16:9
@@ -76,7 +76,7 @@ public class LevelJobTests : LevelTest
         Assert.Empty(Host.Errors);
     }
 
-    [Fact] // job 18
+    [Fact]
     public void TapsFlipOnTrack1JumpOnTrack2AndJetpackAfterPickup()
     {
         OpenLevel(1);
@@ -116,7 +116,7 @@ public class LevelJobTests : LevelTest
         Assert.Empty(Host.Errors);
     }
 
-    [Fact] // job 19
+    [Fact]
     public void CrystalsCountAndHideAndJetPackTurnsJetpackOn()
     {
         OpenLevel(1);
@@ -137,7 +137,7 @@ public class LevelJobTests : LevelTest
         Assert.False(Shown("JetPack"));
     }
 
-    [Fact] // job 20
+    [Fact]
     public void DeathShowsRevivePromptWithRingThenGameOver()
     {
         OpenLevel(1);
@@ -169,7 +169,7 @@ public class LevelJobTests : LevelTest
         Assert.Empty(Host.Errors);
     }
 
-    [Fact] // job 21
+    [Fact]
     public void ReviveByAdPutsRunnerBackAtCheckpointWithItsGravityTracksAndTriggers()
     {
         OpenLevel(1);
@@ -213,7 +213,7 @@ public class LevelJobTests : LevelTest
         Assert.Empty(Host.Errors);
     }
 
-    [Fact] // job 22
+    [Fact]
     public void PauseStopsTimeAndResumeRampsItBack()
     {
         OpenLevel(1);
@@ -253,7 +253,7 @@ public class LevelJobTests : LevelTest
         Assert.Empty(Host.Errors);
     }
 
-    [Fact] // job 23
+    [Fact]
     public void RestartReloadsTheLevelAndBackGoesToTheMenu()
     {
         OpenLevel(1);
@@ -281,7 +281,7 @@ public class LevelJobTests : LevelTest
         Assert.Empty(Host.Errors);
     }
 
-    [Fact] // job 24
+    [Fact]
     public void FinishRecordsTheCompletionAndFadesToTheMenu()
     {
         OpenLevel(1);
@@ -306,7 +306,7 @@ public class LevelJobTests : LevelTest
         Assert.Empty(Host.Errors);
     }
 
-    [Fact] // job 25
+    [Fact]
     public void TracksMoveNearTheRunnerOnTheTriggerAndForever()
     {
         OpenLevel(1);
@@ -346,7 +346,7 @@ public class LevelJobTests : LevelTest
         Assert.Empty(Host.Errors);
     }
 
-    [Fact] // job 26
+    [Fact]
     public void SceneryScrollsAndSpinsMeshesAreBuiltAndEffectsCleanUp()
     {
         OpenLevel(1);
@@ -400,7 +400,7 @@ public class LevelJobTests : LevelTest
         Assert.Empty(Host.Errors);
     }
 
-    [Fact] // job 27
+    [Fact]
     public void SelectScrollsToItemHighlightLooksNormalAndTogglesClick()
     {
         Click("Level Canvas/StatsButton");
@@ -427,7 +427,7 @@ public class LevelJobTests : LevelTest
 
 public class LevelRuleTests : LevelTest
 {
-    [Fact] // job 18: the modes held until the first landing
+    [Fact]
     public void MultiJumpFromAnAirborneStartJumpsOnEveryTapUntilLanding()
     {
         Click("Cover 1");
@@ -445,7 +445,7 @@ public class LevelRuleTests : LevelTest
         Assert.Empty(Host.Errors);
     }
 
-    [Fact] // job 20
+    [Fact]
     public void AnEdgeKillsOnlyWhenMetAgainstGravity()
     {
         OpenLevel(1);
@@ -458,7 +458,7 @@ public class LevelRuleTests : LevelTest
         Assert.False(Player.activeSelf);
     }
 
-    [Fact] // job 20
+    [Fact]
     public void AWallDoesNotGroundTheRunnerAndStallingOneAndAHalfSecondsKills()
     {
         OpenLevel(1);
@@ -478,7 +478,7 @@ public class LevelRuleTests : LevelTest
         Assert.True(Shown("Pause Canvas/ReviveBackground"));
     }
 
-    [Fact] // jobs 20, 21
+    [Fact]
     public void TheSecondDeathGoesStraightToGameOver()
     {
         OpenLevel(1);
@@ -498,7 +498,7 @@ public class LevelRuleTests : LevelTest
         Assert.Empty(Host.Errors);
     }
 
-    [Fact] // job 21
+    [Fact]
     public void ReviveWithoutALoadedAdShowsGameOver()
     {
         OpenLevel(1);
@@ -513,7 +513,7 @@ public class LevelRuleTests : LevelTest
         Assert.False(Player.activeSelf || Data.gameRevived);
     }
 
-    [Fact] // job 24
+    [Fact]
     public void OnlyTheBestCrystalCountIsKeptCappedAtSix()
     {
         OpenLevel(1);
@@ -533,7 +533,7 @@ public class LevelRuleTests : LevelTest
         Assert.Equal(2, Data.totalCompleted[0]);
     }
 
-    [Fact] // job 24
+    [Fact]
     public void OnlyTheHighestCrystalTierReachedIsReported()
     {
         for (int i = 1; i <= 10; i++) Data.totalCoins[i] = 6;
@@ -544,7 +544,7 @@ public class LevelRuleTests : LevelTest
             PlayGamesPlatform.Instance.achievements.Keys.OrderBy(k => k == GPGSIds.achievement_complete_lvl_1));
     }
 
-    [Fact] // job 22
+    [Fact]
     public void PauseIsRefusedInTheCountdownWhichFocusLossDefersAndAfterGameOver()
     {
         OpenLevel(1);
@@ -569,7 +569,7 @@ public class LevelRuleTests : LevelTest
         Assert.Empty(Host.Errors);
     }
 
-    [Fact] // job 23
+    [Fact]
     public void RestartFromThePausePanelReloadsTheLevel()
     {
         OpenLevel(1);

@@ -12,7 +12,7 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using Xunit;
 
-/// <summary>Jobs 1-16 (menu scene) and 28-32 (services) of jobs.md, run through the built scenes.</summary>
+/// <summary>The menu scene and the services, run through the built scenes.</summary>
 public class MenuTests : GameTest
 {
     const string Settings = "Settings Canvas/Background/";
@@ -29,7 +29,7 @@ public class MenuTests : GameTest
     static string[] Row(int row) =>
         Array.ConvertAll(new[] { "LevelText", "AttemptText", "JumpText", "CoinText", "CompleteText" }, c => Cell(row, c));
 
-    // ---- 1. Open a level ----
+    // ---- Open a level ----
 
     [Fact]
     public void CoverOpensItsLevelAfterFade()
@@ -59,7 +59,7 @@ public class MenuTests : GameTest
         Assert.False(File.Exists(GameInfo));
     }
 
-    // ---- 2. Unlock by purchase ----
+    // ---- Unlock by purchase ----
 
     [Fact]
     public void UnlockDialogAndPaidPurchaseUnlocksNextLevel()
@@ -98,7 +98,7 @@ public class MenuTests : GameTest
         Assert.False(Data.removeAds);
     }
 
-    // ---- 3. Trial by rewarded ad ----
+    // ---- Trial by rewarded ad ----
 
     [Fact]
     public void TrialAdOpensLockedLevelInTrialPlay()
@@ -137,7 +137,7 @@ public class MenuTests : GameTest
         Assert.DoesNotContain("Cross promotion shown", Output);
     }
 
-    // ---- 4. Settings ----
+    // ---- Settings ----
 
     [Fact]
     public void SettingsTogglesSaveAndLayoutMovesUp()
@@ -169,7 +169,7 @@ public class MenuTests : GameTest
         Assert.False(Find("Settings Canvas").transform.Find("Background/ToggleMusic").GetComponent<Toggle>().isOn);
     }
 
-    // ---- 5. Language ----
+    // ---- Language ----
 
     [Fact]
     public void LanguageChoiceRetranslatesAndSurvivesRestart()
@@ -201,7 +201,7 @@ public class MenuTests : GameTest
         Assert.Equal("プレイ", TextOf("Level Canvas/PlayButton/Text"));
     }
 
-    // ---- 6. Credits ----
+    // ---- Credits ----
 
     [Fact]
     public void CreditsOpenFromSettingsAndGoBack()
@@ -215,7 +215,7 @@ public class MenuTests : GameTest
         Assert.True(Shown(Settings + "CreditButton"));
     }
 
-    // ---- 7. Reset progress ----
+    // ---- Reset progress ----
 
     [Fact]
     public void ResetClearsProgressAndStatsButKeepsLocalSettings()
@@ -243,7 +243,7 @@ public class MenuTests : GameTest
         Assert.True(Data.musicMute);
     }
 
-    // ---- 8. Stats ----
+    // ---- Stats ----
 
     [Fact]
     public void StatsRowsShowEachLevel()
@@ -267,7 +267,7 @@ public class MenuTests : GameTest
         Assert.True(Shown("Level Canvas"));
     }
 
-    // ---- 9. Level complete screen ----
+    // ---- Level complete screen ----
 
     [Fact]
     public void FinishShowsCompleteScreenThenLevelList()
@@ -294,7 +294,7 @@ public class MenuTests : GameTest
         Assert.Empty(Host.Errors);
     }
 
-    // ---- 10. Rate ----
+    // ---- Rate ----
 
     [Fact]
     public void RatePopupOpensStoreAndSavesReview()
@@ -315,7 +315,7 @@ public class MenuTests : GameTest
         Assert.True(Data.playerReview);
     }
 
-    // ---- 11. Achievements and sign-in ----
+    // ---- Achievements and sign-in ----
 
     [Fact]
     public void AchievementsShownWhenSignedInAndLostSignInIsSaved()
@@ -342,7 +342,7 @@ public class MenuTests : GameTest
         Assert.Equal("ggsButton", Find("GoogleGameButton").GetComponent<Image>().sprite.name);
     }
 
-    // ---- 12. Links ----
+    // ---- Links ----
 
     [Fact]
     public void LinksOpenPagesAndWeiboReplacesThemOnChineseSystem()
@@ -360,7 +360,7 @@ public class MenuTests : GameTest
         Assert.Contains("OpenURL: http://weibo.com/examplestudio", Output);
     }
 
-    // ---- 13. Replays and sharing ----
+    // ---- Replays and sharing ----
 
     [Fact]
     public void ReplayButtonsAndShareVideoOrScreenshot()
@@ -388,7 +388,7 @@ public class MenuTests : GameTest
         Assert.Empty(Host.Errors);
     }
 
-    // ---- 14. Play/Back scroll ----
+    // ---- Play/Back scroll ----
 
     [Fact]
     public void PlayAndBackMoveTheScrollSnap()
@@ -400,7 +400,7 @@ public class MenuTests : GameTest
         Assert.Equal(0, snap.CurrentScreen);
     }
 
-    // ---- 15. Remove ads and restore ----
+    // ---- Remove ads and restore ----
 
     [Fact]
     public void PaidRemoveAdsHidesItsButtonsAndRestoreRunsOnlyOnApple()
@@ -423,7 +423,7 @@ public class MenuTests : GameTest
         Assert.False(Shown(Settings + "RemoveAdsButton"));
     }
 
-    // ---- 16. Android back key ----
+    // ---- Android back key ----
 
     [Fact]
     public void BackKeyWalksBackThroughMenusAndLevel()
@@ -473,7 +473,7 @@ public class MenuTests : GameTest
         Assert.Empty(Host.Errors);
     }
 
-    // ---- 28. Save and load ----
+    // ---- Save and load ----
 
     [Fact]
     public void ProgressSavedOnFocusLossLoadedAtStartAndReloadedFromCloud()
@@ -526,7 +526,7 @@ public class MenuTests : GameTest
         using (FileStream file = File.Create(path)) new BinaryFormatter().Serialize(file, content);
     }
 
-    // ---- 29. Music and sound ----
+    // ---- Music and sound ----
 
     [Fact]
     public void MusicFollowsScenesAndMutesApply()
@@ -557,7 +557,7 @@ public class MenuTests : GameTest
         Assert.Empty(Host.Errors);
     }
 
-    // ---- 30. Ads ----
+    // ---- Ads ----
 
     [Fact]
     public void AdsFetchedAtStartShownAndReportedThroughEvents()
@@ -597,7 +597,7 @@ public class MenuTests : GameTest
         Assert.False(AdsManagement.adsManagement.showingAds);
     }
 
-    // ---- 31. Store setup ----
+    // ---- Store setup ----
 
     [Fact]
     public void StoreAvailabilityFollowsInitialization()
@@ -609,7 +609,7 @@ public class MenuTests : GameTest
         Assert.False(Shown(Settings + "RemoveAdsButton"));
     }
 
-    // ---- 32. Scene reload and achievement ids ----
+    // ---- Scene reload and achievement ids ----
 
     [Fact]
     public void ResetCurrentSceneReloadsUnlessExitedAndAchievementIdsMap()
