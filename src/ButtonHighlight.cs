@@ -9,7 +9,7 @@ public class ButtonHighlight : MonoBehaviour, ISelectHandler, IDeselectHandler
 {
     Toggle toggle;
 
-    bool previousInterectable;
+    bool previousInteractable;
     protected Graphic[] Graphics
     {
         get

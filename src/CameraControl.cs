@@ -30,7 +30,7 @@ public class CameraControl : MonoBehaviour {
 
        // The target comes from the band before this step moves it, so the vertical follow trails
        // by one step.
-       float startPointBaseHeigh = (baseHighRange + baseLowRange)/2;
+       float startPointBaseHeight = (baseHighRange + baseLowRange)/2;
 
         // The band slides so the clamped height sits on its edge, keeping its width at 3.
         if (playerHeightPosition > baseHighRange)
@@ -49,7 +49,7 @@ public class CameraControl : MonoBehaviour {
         // gap per 0.02 s step.
         float newX = Mathf.Lerp(transform.position.x, player.transform.position.x + offset.x + 3.0f, 3.0f * Time.fixedDeltaTime);
 
-        float newY = Mathf.Lerp(transform.position.y, startPointBaseHeigh + offset.y, 5.0f * Time.fixedDeltaTime);
+        float newY = Mathf.Lerp(transform.position.y, startPointBaseHeight + offset.y, 5.0f * Time.fixedDeltaTime);
 
         Vector3 temp = transform.position;
         temp.x = newX;

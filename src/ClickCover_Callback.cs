@@ -7,7 +7,7 @@ public class ClickCover_Callback : MonoBehaviour {
     {
         // The level opens only if completed levels reach index and a network is available. It
         // loads scene index + 1.
-        if (DataManagement.dataManagement.levelCompleted >= index && InternetChecker.CheckNetwrokAvailable())
+        if (DataManagement.dataManagement.levelCompleted >= index && InternetChecker.CheckNetworkAvailable())
         {
             GameObject.Find("ButtonSound").GetComponent<AudioSource>().Play();
             OpenLevel(index, false);

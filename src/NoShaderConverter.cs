@@ -5,14 +5,14 @@ public class NoShaderConverter : MonoBehaviour
 	void Start () 
 	{
 				
-		NoShaderd();
+		NoSharedVertices();
 	}
 	
 	/// <summary>
 	/// Gives each triangle its own three vertices, so RecalculateNormals yields one normal per
 	/// face. A quad with 6 indices becomes 6 vertices.
 	/// </summary>
-	private void NoShaderd()
+	private void NoSharedVertices()
 	{
 		MeshFilter meshFilter = this.GetComponent<MeshFilter>();
 		

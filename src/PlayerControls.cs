@@ -43,8 +43,8 @@ public class PlayerControls : MonoBehaviour
     private float longJumpForce;
     private float startRunForce = 48;
     private float startJumpForce = 850;
-    private float starMultiJumpForce = 1000;
-    private float starJetForce = 2050;
+    private float startMultiJumpForce = 1000;
+    private float startJetForce = 2050;
 
     private bool isFalling;
     private bool isGround;
@@ -363,7 +363,7 @@ public class PlayerControls : MonoBehaviour
             rb.velocity = Vector3.zero;
             // With a 0.02 s step: (48 + 1000 * 0.02) = 68, giving +20 velocity upward with
             // direction 1.
-            float jumpForceChange = (startRunForce + starMultiJumpForce * Time.fixedDeltaTime) * -direction;
+            float jumpForceChange = (startRunForce + startMultiJumpForce * Time.fixedDeltaTime) * -direction;
             rb.AddForce(new Vector3(0, runningForce - jumpForceChange, 0), ForceMode.VelocityChange);
 
             particleRun[0].Stop();
@@ -567,7 +567,7 @@ public class PlayerControls : MonoBehaviour
         // Jet thrust replaces the jump boost when both apply.
         if (isJetpackTouched && !isGround && isJetpack)
         {
-            jumpForceChange = (startRunForce + starJetForce * Time.fixedDeltaTime) * -direction;
+            jumpForceChange = (startRunForce + startJetForce * Time.fixedDeltaTime) * -direction;
         }
 
         // Acceleration ignores mass, which matters while a revive sets mass to 0.

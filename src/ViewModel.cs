@@ -48,7 +48,7 @@ public class ViewModel : MonoBehaviour
     private GameObject unlockBackground;
     private GameObject unlockMenu;
 
-    private GameObject easyFLowCollider;
+    private GameObject easyFlowCollider;
     private EasyFlow easyflow;
 
     private GameObject fireworks;
@@ -63,7 +63,7 @@ public class ViewModel : MonoBehaviour
     private static Coroutine resumeRoutine;
     private static bool showGameOver;
 
-	private bool snowAchievement;
+	private bool showAchievement;
 
     /// <summary>
     /// This is shared by every instance, so it records which screen currently owns the back button.
@@ -85,7 +85,7 @@ public class ViewModel : MonoBehaviour
             statsBackground = statsCanvas.transform.Find("Background").gameObject;
             rateMenu = rateCanvas.transform.Find("BackgroundRate").transform.Find("MenuFrame").gameObject;
             easyflow = levelCanvas.transform.Find("Horizontal Scroll Snap").gameObject.GetComponent<HorizontalScrollSnap>().EasyFlowPanel.GetComponent<EasyFlow>();
-            easyFLowCollider = easyflow.transform.Find("Collider").gameObject;
+            easyFlowCollider = easyflow.transform.Find("Collider").gameObject;
             unlockBackground = levelCanvas.transform.Find("BackgroundUnlock").gameObject;
             unlockMenu = unlockBackground.transform.Find("MenuFrame").gameObject;
         }
@@ -413,10 +413,10 @@ public class ViewModel : MonoBehaviour
         else if (hasFocus && gameObject == levelCanvas)
         {
             // Handle google social (long running achievement process)
-            if (snowAchievement)
+            if (showAchievement)
             {
-                snowAchievement = false;    // Prevent loop
-                Debug.Log("snowAchievement on focus Before " + Social.localUser.authenticated);
+                showAchievement = false;    // Prevent loop
+                Debug.Log("showAchievement on focus Before " + Social.localUser.authenticated);
                 StartCoroutine(CheckSocialLogin());
             }
         }
@@ -447,7 +447,7 @@ public class ViewModel : MonoBehaviour
     private IEnumerator CheckSocialLogin()
     {
         yield return new WaitForSecondsRealtime(1.5f);
-        Debug.Log("snowAchievement on focus After " + Social.localUser.authenticated);
+        Debug.Log("showAchievement on focus After " + Social.localUser.authenticated);
         if (!Social.localUser.authenticated)
         {
             DataManagement.dataManagement.socialLogout = !Social.localUser.authenticated;
@@ -788,7 +788,7 @@ public class ViewModel : MonoBehaviour
         }
         DataManagement.dataManagement.SaveData();
 
-        if (InternetChecker.CheckNetwrokAvailable())
+        if (InternetChecker.CheckNetworkAvailable())
         {
             FadeTransition transition = new FadeTransition
             {
@@ -1022,7 +1022,7 @@ public class ViewModel : MonoBehaviour
         anim.Play("MenuPopup");
         // The collider stays disabled while the unlock dialog is open. Button_Unlock_No_Clicked
         // turns it back on after the close delay.
-        easyFLowCollider.SetActive(false);
+        easyFlowCollider.SetActive(false);
     }
 
     public void Button_Unlock_Trial_Clicked()
@@ -1042,7 +1042,7 @@ public class ViewModel : MonoBehaviour
     {
         Animator anim = unlockMenu.GetComponent<Animator>();
         anim.Play("MenuClose");
-        GameObject[] gameObject = { unlockBackground, easyFLowCollider};
+        GameObject[] gameObject = { unlockBackground, easyFlowCollider};
         Cover cover = easyflow.coverList[easyflow.currentIndex];
         StartCoroutine(CloseMenuAfterTime(gameObject, cover.gameObject));
     }
@@ -1084,7 +1084,7 @@ public class ViewModel : MonoBehaviour
         {
             // Marks that the achievements UI was opened, so OnApplicationFocus checks the sign-in
             // state once when focus returns.
-            snowAchievement = true;
+            showAchievement = true;
             Social.ShowAchievementsUI();
         }
         else
