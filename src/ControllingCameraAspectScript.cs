@@ -8,7 +8,7 @@ public class ControllingCameraAspectScript : MonoBehaviour
     {
         float targetAspect = 16.0f / 9.0f;
 
-        float windowaspect = (float)Screen.width / (float)Screen.height;
+        float windowaspect = (float)Screen.width / Screen.height;
 
         Camera mCamera = GetComponent<Camera>();
 

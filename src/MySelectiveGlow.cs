@@ -135,8 +135,8 @@ public class MySelectiveGlow : MonoBehaviour
 		}
 		// Integer division; for example, a 1334x750 view gives a 166x93 glow texture.
 		int mul = 8;
-    	textureWidth = (int)(thisCamera.pixelWidth/mul);
-		textureHeight = (int)(thisCamera.pixelHeight/mul);
+    	textureWidth = thisCamera.pixelWidth/mul;
+		textureHeight = thisCamera.pixelHeight/mul;
        
 		// Runs every frame, so any texture still held is returned first rather than leaked.
 		if (glowTexture != null) {
@@ -165,7 +165,7 @@ public class MySelectiveGlow : MonoBehaviour
 				// The offset is scaled against a 1334-pixel-wide source and clamped to 1..2.5.
 				// With blurSize 1 and i=0 at width 1334, 0.5 becomes 1. At width 2668 with i=1,
 				// 1.5*2=3 becomes 2.5.
-				iterationOffs = Mathf.Max(1f, Mathf.Min(2.5f, iterationOffs * (source.width / (float)1334)));
+				iterationOffs = Mathf.Max(1f, Mathf.Min(2.5f, iterationOffs * (source.width / 1334f)));
 	       		getFastBloomMaterial ().SetVector ("_Parameter", new Vector2 (iterationOffs, 0));
 	       		RenderTexture blurring = RenderTexture.GetTemporary(textureWidth, textureHeight, 0, source.format);
 	       		blurring.filterMode = FilterMode.Bilinear;

@@ -126,13 +126,13 @@ public class PlayerControls : MonoBehaviour
         playerStaticTime = 0;
 
         //particle running original
-        particleRun[0] = Instantiate(particleRun[0], particleRun[0].transform.position, particleRun[0].transform.rotation) as ParticleSystem;
+        particleRun[0] = Instantiate(particleRun[0], particleRun[0].transform.position, particleRun[0].transform.rotation);
         particleRun[0].transform.parent = this.transform;
 
-        particleRun[1] = Instantiate(particleRun[1], particleRun[1].transform.position, particleRun[1].transform.rotation) as ParticleSystem;
+        particleRun[1] = Instantiate(particleRun[1], particleRun[1].transform.position, particleRun[1].transform.rotation);
         particleRun[1].transform.parent = this.transform;
 
-        particleRun[2] = Instantiate(particleRun[2], particleRun[2].transform.position, particleRun[2].transform.rotation) as ParticleSystem;
+        particleRun[2] = Instantiate(particleRun[2], particleRun[2].transform.position, particleRun[2].transform.rotation);
         particleRun[2].transform.parent = this.transform;
 
         particleRun[0].Stop();
@@ -261,7 +261,7 @@ public class PlayerControls : MonoBehaviour
                     currentJumpTrail.transform.parent = null;
                     currentJumpTrail = null;
                 }
-                currentJumpTrail = Instantiate(jumpTrail[0], gameObject.transform.position, Quaternion.identity) as GameObject;
+                currentJumpTrail = Instantiate(jumpTrail[0], gameObject.transform.position, Quaternion.identity);
                 currentJumpTrail.transform.parent = gameObject.transform;
 
                 isFalling = true;
@@ -320,7 +320,7 @@ public class PlayerControls : MonoBehaviour
                     currentJumpTrail.transform.parent = null;
                     currentJumpTrail = null;
                 }
-                currentJumpTrail = Instantiate(jumpTrail[1], gameObject.transform.position, Quaternion.identity) as GameObject;
+                currentJumpTrail = Instantiate(jumpTrail[1], gameObject.transform.position, Quaternion.identity);
                 currentJumpTrail.transform.parent = gameObject.transform;
 
                 anim.Play("Jump");
@@ -374,7 +374,7 @@ public class PlayerControls : MonoBehaviour
                 currentJumpTrail.transform.parent = null;
                 currentJumpTrail = null;
             }
-            currentJumpTrail = Instantiate(jumpTrail[1], gameObject.transform.position, Quaternion.identity) as GameObject;
+            currentJumpTrail = Instantiate(jumpTrail[1], gameObject.transform.position, Quaternion.identity);
             currentJumpTrail.transform.parent = gameObject.transform;
 
             anim.Play("Jump");
